@@ -1,0 +1,40 @@
+using System;
+using System.Web;
+using crs.Helpers;
+
+namespace crslotus
+{
+	public class Global : HttpApplication
+	{
+		protected void Application_Start(object sender, EventArgs e)
+		{
+		}
+
+		protected void Session_Start(object sender, EventArgs e)
+		{
+		}
+
+		protected void Application_BeginRequest(object sender, EventArgs e)
+		{
+		}
+
+		protected void Application_AuthenticateRequest(object sender, EventArgs e)
+		{
+		}
+
+		protected void Application_Error(object sender, EventArgs e)
+		{
+			CrsDataHelper.FlushDbLog();
+		}
+
+		protected void Session_End(object sender, EventArgs e)
+		{
+			CrsDataHelper.FlushDbLog();
+		}
+
+		protected void Application_End(object sender, EventArgs e)
+		{
+			CrsDataHelper.FlushDbLog();
+		}
+	}
+}
