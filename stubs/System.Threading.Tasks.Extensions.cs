@@ -1,0 +1,21 @@
+// Stand-in for the System.Threading.Tasks.Extensions facade that Debian's Mono lacks: it forwards
+// the ValueTask types to Mono's own mscorlib, so that linq2db's ValueTask<DbTransaction> matches.
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using System.Threading.Tasks.Sources;
+
+[assembly: AssemblyVersion("4.2.0.1")]
+[assembly: TypeForwardedTo(typeof(ValueTask))]
+[assembly: TypeForwardedTo(typeof(ValueTask<>))]
+[assembly: TypeForwardedTo(typeof(AsyncMethodBuilderAttribute))]
+[assembly: TypeForwardedTo(typeof(AsyncValueTaskMethodBuilder))]
+[assembly: TypeForwardedTo(typeof(AsyncValueTaskMethodBuilder<>))]
+[assembly: TypeForwardedTo(typeof(ConfiguredValueTaskAwaitable))]
+[assembly: TypeForwardedTo(typeof(ConfiguredValueTaskAwaitable<>))]
+[assembly: TypeForwardedTo(typeof(ValueTaskAwaiter))]
+[assembly: TypeForwardedTo(typeof(ValueTaskAwaiter<>))]
+[assembly: TypeForwardedTo(typeof(IValueTaskSource))]
+[assembly: TypeForwardedTo(typeof(IValueTaskSource<>))]
+[assembly: TypeForwardedTo(typeof(ValueTaskSourceOnCompletedFlags))]
+[assembly: TypeForwardedTo(typeof(ValueTaskSourceStatus))]
