@@ -112,7 +112,7 @@ def a_second_upload_updates_rather_than_doubles():
 @test
 def the_test_server_dumps_contracts_and_takes_only_the_test_password():
 	config = open("src/Web.config").read()
-	app = ["fastcgi-mono-server4", "/applications=/:" + os.path.abspath("src"), "/socket=tcp:127.0.0.1:9005"]
+	app = os.environ["APP_SERVER"].split()
 	while subprocess.run(["pkill", "-f", app[2]]).returncode == 0:
 		time.sleep(1)
 	try:
