@@ -31,6 +31,7 @@ namespace crslotus
 			catch (Exception exc)
 			{
 				Logger.Error(exc);
+				throw;
 			}
 			finally
 			{

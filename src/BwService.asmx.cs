@@ -47,6 +47,7 @@ namespace crslotus
 			catch (Exception e)
 			{
 				CrsHelper.WriteException(Logger, e);
+				throw;
 			}
 			finally
 			{

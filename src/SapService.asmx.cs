@@ -41,6 +41,7 @@ namespace crslotus
 			catch (Exception e)
 			{
 				CrsHelper.WriteException(Logger, e);
+				throw;
 			}
 			finally
 			{
@@ -83,6 +84,7 @@ namespace crslotus
 			catch (Exception e)
 			{
 				CrsHelper.WriteException(Logger, e);
+				throw;
 			}
 			finally
 			{

@@ -18,6 +18,13 @@ def call(service, op, name, rows, auth=SAP, ns="crs.model.Integration.Sap", tag=
 	return urllib.request.urlopen(request, timeout=120).read().decode()
 
 
+def refused(*args, **kw):
+	try:
+		call(*args, **kw)
+	except urllib.error.HTTPError as e:
+		return e.code == 500 and "Fault>" in e.read().decode()
+
+
 def row(key, request="R1", **fields):
 	return dict(fields, Id=T + key, RequestId=T + request)
 
@@ -97,8 +104,11 @@ def spp_rows_are_merged_and_deleted_ones_flagged():
 
 @test
 def credentials_are_checked_and_the_user_name_case_ignored():
-	for auth, key in ((None, "X1"), ("sap:wrong", "X2"), ("SAP:<sap-password>", "X3")):
-		call("SapService", "SetContractData", "SapContract", [row(key, key)], auth)
+	for auth in (None, "sap:wrong"):
+		for service, op, name, kw in (("SapService", "SetContractData", "SapContract", {}), ("SapService", "SetTransactionData", "SapTransaction", {}),
+				("BwService", "DrawDataUpload", "BwModel", dict(tail="")), ("AgreementService", "SetData", "AgreementItem", dict(ns="crs.model.Integration.Lotus"))):
+			assert refused(service, op, name, [dict(Id=T + "X")], auth, **kw)
+	call("SapService", "SetContractData", "SapContract", [row("X3", "X3")], "SAP:<sap-password>")
 	assert stored("SapContract") == ["C1", "C2", "X3"]
 	assert statuses("ContractsStatus_Out")[2:] == [("X3", "Проведено", None)]
 
@@ -119,8 +129,8 @@ def the_test_server_dumps_contracts_and_takes_only_the_test_password():
 		open("src/Web.config", "w").write(config.replace('"MidanoTestServer" value=""', '"MidanoTestServer" value="%s"' % socket.gethostname()))
 		server = subprocess.Popen(app, stdout=subprocess.DEVNULL, stderr=subprocess.DEVNULL)
 		wait_ready()
-		for auth, key in (("sap:<test-password>", "Y1"), (SAP, "Y2")):
-			call("SapService", "SetContractData", "SapContract", [row(key, key)], auth)
+		call("SapService", "SetContractData", "SapContract", [row("Y1", "Y1")], "sap:<test-password>")
+		assert refused("SapService", "SetContractData", "SapContract", [row("Y2", "Y2")], SAP)
 		assert T + "Y1" in open("/tmp/SapContract.xml", encoding="utf-8-sig").read()
 		assert stored("SapContract") == ["C1", "C2", "X3"]
 		assert statuses("ContractsStatus_Out")[3:] == [("Y1", "Проведено", None)]
