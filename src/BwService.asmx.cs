@@ -55,15 +55,13 @@ namespace crslotus
 			}
 		}
 
-		private static void CallbackDrawStatus_OutService(object state)
+		private static void CallbackDrawStatus_OutService(Status_item[] items)
 		{
 			try
 			{
-				var obj = (Status_item[])state;
-
 				var soap = CrsIntegrationHelper.CreateSoapClient<DrawStatus_OutService>("C_H_CER_LND", "<sap-callback-password>");
 				CrsHelper.WriteEntry(Logger, soap.Url);
-				foreach (var buffer in obj.Buffer(100))
+				foreach (var buffer in items.Buffer(100))
 				{
 					soap.DrawStatus_Out(buffer.ToArray());
 				}

@@ -92,15 +92,13 @@ namespace crslotus
 			}
 		}
 
-		private static void CallbackTransactionsStatus_OutService(object state)
+		private static void CallbackTransactionsStatus_OutService(Transaction.Status_item[] items)
 		{
 			try
 			{
-				var obj = (Transaction.Status_item[])state;
-
 				var soap = CrsIntegrationHelper.CreateSoapClient<Transaction.TransactionsStatus_OutService>("C_H_CER_LND", "<sap-callback-password>");
 				CrsHelper.WriteEntry(Logger, soap.Url);
-				foreach (var buffer in obj.Buffer(100))
+				foreach (var buffer in items.Buffer(100))
 				{
 					soap.TransactionsStatus_Out(buffer.ToArray());
 				}
@@ -115,15 +113,13 @@ namespace crslotus
 			}
 		}
 
-		private static void CallbackContractsStatus_OutService(object state)
+		private static void CallbackContractsStatus_OutService(Contract.Status_item[] items)
 		{
 			try
 			{
-				var obj = (Contract.Status_item[])state;
-
 				var soap = CrsIntegrationHelper.CreateSoapClient<Contract.ContractsStatus_OutService>("C_H_CER_LND", "<sap-callback-password>");
 				CrsHelper.WriteEntry(Logger, soap.Url);
-				foreach (var buffer in obj.Buffer(100))
+				foreach (var buffer in items.Buffer(100))
 				{
 					soap.ContractsStatus_Out(buffer.ToArray());
 				}
