@@ -35,7 +35,7 @@ namespace crslotus
 					File.WriteAllText(CrsIntegrationHelper.GetTableFileName<BwModel>(), CrsHelper.Dump(items), Encoding.UTF8);
 				}
 
-				CrsIntegrationHelper.InsertOrUpdate2(items);
+				CrsIntegrationHelper.InsertOrUpdate(items);
 				CallbackDrawStatus_OutService(
 					items
 						.CrsEmptyIfNull()

@@ -31,7 +31,7 @@ namespace crslotus
 					$@"Получение данных по проводкам, {items.CrsEmptyIfNull().Count()} шт."
 				);
 				CrsUserNamePasswordValidator.CheckPassword();
-				CrsIntegrationHelper.InsertOrUpdate2(items, timeFrom, timeTo);
+				CrsIntegrationHelper.InsertOrUpdate(items, timeFrom, timeTo);
 				CallbackTransactionsStatus_OutService(items
 					.CrsEmptyIfNull()
 					.Select(f => f.RequestId)
@@ -69,7 +69,7 @@ namespace crslotus
 				}
 				else
 				{
-					CrsIntegrationHelper.InsertOrUpdate2(items, timeFrom, timeTo);
+					CrsIntegrationHelper.InsertOrUpdate(items, timeFrom, timeTo);
 				}
 
 				CallbackContractsStatus_OutService(items

@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Web.Services.Protocols;
 using crs.Helpers;
-using crs.model.Integration.Lotus;
 using LinqToDB;
 using NLog;
 
@@ -14,12 +13,7 @@ namespace Crs.Db.Integration.Smb
 	{
 		private static readonly ILogger Logger = LogManager.GetCurrentClassLogger();
 
-		public static void InsertOrUpdate(AgreementItem[] items, DateTime timeFrom, DateTime timeTo)
-		{
-			InsertOrUpdate2(items, timeFrom, timeTo);
-		}
-
-		public static void InsertOrUpdate2<T>(T[] items, DateTime? timeFrom = null, DateTime? timeTo = null) where T : class
+		public static void InsertOrUpdate<T>(T[] items, DateTime? timeFrom = null, DateTime? timeTo = null) where T : class
 		{
 			using (var dac = DataContextFactory.CreateCrsContext())
 			{
