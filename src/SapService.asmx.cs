@@ -13,7 +13,6 @@ using LinqToDB;
 using NLog;
 
 namespace crslotus
-
 {
 	public class SapService : ISapService
 	{
